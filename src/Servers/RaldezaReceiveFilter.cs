@@ -15,11 +15,12 @@ namespace SensorHub.Servers
             received.AddRange(new ArraySegment<byte>(readBuffer, offset, length));
             rest = 0;
             byte[] data = received.ToArray();
-            int headEnd = Encoding.Latin1.GetString(data).IndexOf("\r\n\r\n");
+            string raw = Encoding.Latin1.GetString(data);       // 协议头按字节读
+            int headEnd = raw.IndexOf("\r\n\r\n", StringComparison.Ordinal);
             if (headEnd < 0)
                 return null;        // 协议头未收完
 
-            string[] headLines = Encoding.Latin1.GetString(data, 0, headEnd).Split("\r\n");
+            string[] headLines = raw.Substring(0, headEnd).Split("\r\n");
             int bodyLength = 0;
             foreach (string line in headLines)
             {
