@@ -44,9 +44,16 @@ namespace SensorHub.Tests
             return post("COMSTART,TP01,8," + devCode + ",01,7," + pdu + ",867726030000001," + tags + "," + body);
         }
 
+        /// 会话线程在回复后仍可能写日志：与 Console 的同步写入用同一把锁读取
+        private static string logText()
+        {
+            lock (Console.Out)
+                return log.ToString();
+        }
+
         private static string uploadLine(string devCode)
         {
-            foreach (string line in log.ToString().Split('\n'))
+            foreach (string line in logText().Split('\n'))
                 if (line.Contains("上报数据:{\"devType\":\"TempPressure\",\"devCode\":\"" + devCode + "\""))
                     return line.Substring(line.IndexOf("上报数据:") + 5).TrimEnd();
             return null;
@@ -81,7 +88,7 @@ namespace SensorHub.Tests
         public void TagStringCutShortLogsErrorAndForwardsWhatCameBefore()
         {
             upload("CUT", "0109", "20000001000400000010" + "2000000", "1");
-            Assert.Contains("[ERROR] 标签解析错误", log.ToString());
+            Assert.Contains("[ERROR] 标签解析错误", logText());
             Assert.StartsWith("{\"devType\":\"TempPressure\",\"devCode\":\"CUT\",\"cell\":16,\"alarms\":[]", uploadLine("CUT"));
         }
 
