@@ -135,7 +135,7 @@ namespace SensorHub.TempPressure
                 #region 主用小区PCL
                 else if (tag != null && tag is CellTag)
                 {
-                    CellTag celltag = (CellTag)tag as CellTag;
+                    CellTag celltag = (CellTag)tag;
                     cell = celltag.Cell;
                 }
                 #endregion
@@ -152,7 +152,7 @@ namespace SensorHub.TempPressure
                 else if (tag != null && tag is RSRPTag)
                 {
                     RSRPTag RSRPtag = (RSRPTag)tag;
-                    rsrp = (int)(RSRPtag.RSRP);
+                    rsrp = RSRPtag.RSRP;
                 }
                 #endregion
 
@@ -160,7 +160,7 @@ namespace SensorHub.TempPressure
                 else if (tag != null && tag is SNRTag)
                 {
                     SNRTag SNRtag = (SNRTag)tag;
-                    snr = (int)(SNRtag.SNR);
+                    snr = SNRtag.SNR;
                 }
                 #endregion
 
@@ -204,7 +204,7 @@ namespace SensorHub.TempPressure
                 {
                     SensorStartupTag aTag = tag as SensorStartupTag;
                     string imeiStr = aTag.IMEI;
-                    string iccidStr = aTag.ICCID; ;
+                    string iccidStr = aTag.ICCID;
                     // IMEI and ICCID are appended as a pair in that order, once per startup tag.
                     imeiIccidList.Add(imeiStr);
                     imeiIccidList.Add(iccidStr);
