@@ -29,8 +29,7 @@ namespace SensorHub.TempPressure
             string iccid = requestInfo.Parameters[8];                           // ICCID
             string body = requestInfo.Parameters[9];                            // 包实体（采集设备ID号-采集设备类型-检测时间-感知时间-标签1-标签2-....标签N）
             // A body containing "-" gets a bare HTTP 200 reply and the session is closed.
-            bool res = requestInfo.Parameters[9].Contains("-");
-            if (res)
+            if (body.Contains("-"))
             {
                 session.Send("HTTP/1.1 200 OK\r\n\r\n\r\n");
                 session.Close();
